@@ -1,0 +1,26 @@
+using System;
+using Xamarin.Forms;
+
+namespace IndustryReferences
+{
+    public partial class FavoritesListCellPortrait : MyListCell
+    {
+        public FavoritesListCellPortrait()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Parent's binding context must be the FavoritesPage; the item leaves its list and the
+        /// database before the list redraws.
+        /// </summary>
+        void Handle_Delete_Clicked(object sender, EventArgs e)
+        {
+            Reference reference = (Reference)((MenuItem)sender).CommandParameter;
+            FavoritesPage page = (FavoritesPage)((BindableObject)Parent).BindingContext;
+            page.FavoritesList.Remove(reference);
+            App.Database.DeleteFavoriteItem(reference);
+            page.ReloadListView(false);
+        }
+    }
+}

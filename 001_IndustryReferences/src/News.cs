@@ -1,0 +1,10 @@
+namespace IndustryReferences
+{
+    /// <summary>
+    /// Same columns as Reference, stored as its own table.
+    /// </summary>
+    public class News : Reference
+    {
+		public News() : base(){}
+    }
+}
