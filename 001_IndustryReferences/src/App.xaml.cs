@@ -33,7 +33,7 @@ namespace IndustryReferences
          if (Main.Detail.Navigation.ModalStack.Count > 0)
             Main.Detail.Navigation.PopModalAsync(false);
 
-         if (action == DoAction.Home)
+         if (action == DoAction.ShowNews)
          {
             var navigationItem = Main.MyNavigationPage.NavigationItems[1];
             Main.SelectItem(navigationItem);

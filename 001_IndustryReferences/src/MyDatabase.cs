@@ -321,7 +321,7 @@ namespace IndustryReferences
                     {
                         // duplicate entry found
                         searchEqual.UpdateDate(); // always update date
-                        if (insertType == InsertSearchType.History)
+                        if (insertType == InsertSearchType.Search)
                         {
                             // insert into history
                             searchEqual.IsHistory = true;

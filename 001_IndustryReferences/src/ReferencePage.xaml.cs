@@ -59,7 +59,7 @@ namespace IndustryReferences
             base.OnAppearing();
             if (Device.RuntimePlatform == Device.Android)
             {
-                if (CurrentReferenceOpenedFrom == ReferenceOpenedFrom.StartPage)
+                if (CurrentReferenceOpenedFrom == ReferenceOpenedFrom.Start)
                 {
                     MainPage.SetItem(0, null);
                 }

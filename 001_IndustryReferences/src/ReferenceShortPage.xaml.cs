@@ -15,7 +15,7 @@ namespace IndustryReferences
         public ReferenceShortPage(ReferenceOpenedFrom openedFrom, Reference item)
         {
             InitializeComponent();
-            On<iOS>().SetUseSafeArea(true);
+            On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
 
             this.Title = item.NewsTitle;
             CurrentReferenceOpenedFrom = openedFrom;
@@ -37,7 +37,7 @@ namespace IndustryReferences
             // nothing.
             if (Device.RuntimePlatform == Device.Android)
             {
-                if (CurrentReferenceOpenedFrom == ReferenceOpenedFrom.Main)
+                if (CurrentReferenceOpenedFrom == ReferenceOpenedFrom.Start)
                 {
                     MainPage.SetItem.Invoke(0, null);
                 }

@@ -29,7 +29,7 @@ namespace IndustryReferences
         {
             InitializeComponent();
 
-            On<iOS>().SetUseSafeArea(true);
+            On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
 
             BindingContext = this;
 

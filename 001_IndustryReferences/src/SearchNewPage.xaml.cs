@@ -48,7 +48,7 @@ namespace IndustryReferences
         {
             InitializeComponent();
 
-            On<iOS>().SetUseSafeArea(true);
+            On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
 
             BindingContext = this;
 
@@ -97,7 +97,7 @@ namespace IndustryReferences
 
         private void Handle_AddLanguage_Clicked(object sender, EventArgs e)
         {
-            Navigation.PushModalAsync(new NavigationPage(new SearchLanguagePage(LanguageListFull)) { BarTextColor = Color.White, BarBackgroundColor = Globals.color_bar });
+            Navigation.PushModalAsync(new Xamarin.Forms.NavigationPage(new SearchLanguagePage(LanguageListFull)) { BarTextColor = Color.White, BarBackgroundColor = Globals.color_bar });
         }
 
         public void ReloadLanguageListView()
@@ -128,7 +128,7 @@ namespace IndustryReferences
 
             // The filter page receives the live FilterList, so filters it adds appear here after
             // OnAppearing reloads.
-            Navigation.PushModalAsync(new NavigationPage(new SearchFilterPage(FilterList, null, searchEntry.Text)) { BarTextColor = Color.White, BarBackgroundColor = Globals.color_bar });
+            Navigation.PushModalAsync(new Xamarin.Forms.NavigationPage(new SearchFilterPage(FilterList, null, searchEntry.Text)) { BarTextColor = Color.White, BarBackgroundColor = Globals.color_bar });
         }
 
         private void Handle_DeleteFilter_Clicked(object sender, EventArgs e)

@@ -49,7 +49,7 @@ namespace IndustryReferences
         {
             InitializeComponent();
 
-            Page.SetUseSafeArea(On<iOS>(), true);
+            On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
 
             this.BindingContext = this;
 

@@ -38,7 +38,7 @@ namespace IndustryReferences
         {
             base.OnAppearing();
 
-            Page.SetUseSafeArea(On<iOS>(), true);
+            On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
 
             // The list is rebuilt from the database each time the page appears, so saved searches
             // changed elsewhere are current.

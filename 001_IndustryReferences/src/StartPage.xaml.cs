@@ -19,7 +19,7 @@ namespace IndustryReferences
         {
             InitializeComponent();
 
-			Page.SetUseSafeArea(On<iOS>(), true);
+			On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
 
 			ViewModel = new StartPageViewModel();
 			PortraitView = new StartPagePortrait(this, ViewModel);

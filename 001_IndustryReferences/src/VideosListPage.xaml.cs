@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace IndustryReferences
 {
-    [XamlFilePath("View/VideosListPage.xaml")]
     public partial class VideosListPage : ContentPage
     {
         /// <summary>
@@ -21,7 +20,7 @@ namespace IndustryReferences
         public VideosListPage()
         {
             InitializeComponent();
-            On<iOS>().SetUseSafeArea(true);
+            On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
             BindingContext = this;
 
             SizeChanged += VideosPage_SizeChanged;
