@@ -3,6 +3,8 @@ using System.Globalization;
 using System.Threading;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(IndustryReferences.Android.Localize))]
+
 namespace IndustryReferences.Android
 {
 	public class Localize : ILocalize

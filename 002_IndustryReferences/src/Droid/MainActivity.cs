@@ -4,19 +4,14 @@ using FFImageLoading.Forms.Platform;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
-using Android.Graphics;
 using Android.OS;
-using Android.Support.V4.App;
-using Android.Views;
-using Java.IO;
-using Java.Nio;
 using Plugin.CurrentActivity;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
 namespace IndustryReferences.Droid
 {
-    [Activity(Label = "Industry References", LaunchMode = LaunchMode.SingleTop, Icon = "@drawable/app_icon", Theme = "@style/MyTheme", ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
+    [Activity(Label = "Industry References", MainLauncher = true, LaunchMode = LaunchMode.SingleTop, Icon = "@drawable/app_icon", Theme = "@style/MyTheme", ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
 	public class MainActivity : FormsAppCompatActivity
     {
 		private String ArticleID;
@@ -61,7 +56,7 @@ namespace IndustryReferences.Droid
 				// The flag is cleared before the article opens, so a later resume does not open it
 				// again.
 				LoadArticle = false;
-				MyApp.HandleAction(DoAction.ReferenceArticles, ArticleID);
+				MyApp.HandleAction(DoAction.OpenReference, ArticleID);
 			}
 
             base.OnResume();
