@@ -451,8 +451,9 @@ namespace IndustryReferences
 
             lock (locker)
             {
-                // Deferred query, enumerated after the lock is released; newest favourite first.
-                return database.Table<Favorite>().OrderByDescending(favorite => favorite.Date);
+                // Date is not a column, so the rows are read first and sorted in memory; newest
+                // favourite first.
+                return database.Table<Favorite>().ToList().OrderByDescending(favorite => favorite.Date);
             }
         }
 

@@ -194,6 +194,11 @@ namespace IndustryReferences
 			Main.SelectItem(Main.MyNavigationPage.NavigationItems[3]);
 		}
 
+		void Handle_Info_Clicked(object sender, EventArgs e)
+		{
+			Navigation.PushModalAsync(new InfoPage());
+		}
+
 		public void HandleItemTapped(string tag)
 		{
 			// Unknown tags are ignored.

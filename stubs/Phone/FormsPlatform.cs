@@ -88,15 +88,16 @@ namespace Phone
                 {
                     Run(item);
                 }
-                if (Volatile.Read(ref operations) <= 0 || waiting())
+                if (Volatile.Read(ref operations) <= 0)
                 {
                     return;
                 }
-                if (queue.TryTake(out var next, 50))
+                // While an alert waits for the user, work still under way gets a moment to finish.
+                if (queue.TryTake(out var next, waiting() ? 300 : 50))
                 {
                     Run(next);
                 }
-                else if (DateTime.UtcNow > deadline)
+                else if (waiting() || DateTime.UtcNow > deadline)
                 {
                     return;
                 }

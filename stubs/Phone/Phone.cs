@@ -132,6 +132,8 @@ namespace Phone
         string Execute(string verb, string rest)
         {
             Render();
+            if (alerts.Count > 0 && verb != "answer" && verb != "quit" && verb != "")
+                return "An alert is open: answer it first";
             switch (verb)
             {
                 case "":
@@ -449,7 +451,7 @@ namespace Phone
             var toolbar = chain.SkipWhile(p => p != titled).SelectMany(p => p.ToolbarItems).ToList();
             if (toolbar.Count > 0)
             {
-                lines.Add("toolbar: " + string.Join(" ", toolbar.Select(item => "[" + ItemText(item) + "]")));
+                lines.Add("toolbar: " + string.Join(" ", toolbar.Select(item => "[" + ItemLook(item) + "]")));
                 foreach (var item in toolbar)
                     targets.Add(new Target { Text = ItemText(item), Tap = () => ((IMenuItemController)item).Activate() });
             }
@@ -465,6 +467,8 @@ namespace Phone
         }
 
         static string ItemText(MenuItem item) => item.Text ?? (item.IconImageSource as FileImageSource)?.File;
+
+        static string ItemLook(MenuItem item) => item.Text == null || !(item.IconImageSource is FileImageSource icon) ? ItemText(item) : item.Text + ": " + icon.File;
 
         /// <summary>Finds x:Name fields the way the XAML loader sets them, so elements can be named on the screen.</summary>
         void RegisterNames(object owner)
@@ -511,7 +515,7 @@ namespace Phone
             switch (element)
             {
                 case Label label:
-                    var text = label.Text ?? label.FormattedText?.ToString();
+                    var text = (label.Text ?? label.FormattedText?.ToString())?.Replace("\n", " ");
                     if (!string.IsNullOrEmpty(text))
                     {
                         lines.Add(indent + text + mark);
