@@ -51,8 +51,6 @@ namespace IndustryReferences
 
             // Not awaited, so the constructor returns while the spinner shows.
             LoadFilterAsync();
-
-            DependencyService.Get<ITracker>().TrackPage(AppResources.track_filter);
         }
         #endregion
 

@@ -32,6 +32,7 @@ namespace Phone
         readonly StringBuilder shown = new StringBuilder();
         readonly List<AlertArguments> alerts = new List<AlertArguments>();
         readonly ConditionalWeakTable<WebView, WebViewSource> loaded = new ConditionalWeakTable<WebView, WebViewSource>();
+        readonly HashSet<NavigationPage> hooked = new HashSet<NavigationPage>();
         readonly Dictionary<object, string> names = new Dictionary<object, string>();
         readonly TextWriter consoleOut;
         List<Page> visible = new List<Page>();
@@ -91,6 +92,17 @@ namespace Phone
         public void LoadApplication(Application application)
         {
             app = application;
+            // As on Android, a page that is closed disappears while it is still on its stack.
+            app.ModalPopping += (sender, e) => Leave(Chain().SkipWhile(page => page != e.Modal));
+        }
+
+        void Leave(IEnumerable<Page> pages)
+        {
+            foreach (var page in pages.Reverse().ToList())
+            {
+                page.SendDisappearing();
+                visible.Remove(page);
+            }
         }
 
         public void Show(string text)
@@ -373,6 +385,10 @@ namespace Phone
             var roots = new List<Page>(app?.NavigationProxy.ModalStack ?? new List<Page>());
             if (app?.MainPage != null)
                 roots.Insert(0, app.MainPage);
+            foreach (var navigation in chain.OfType<NavigationPage>().Where(hooked.Add))
+            {
+                ((INavigationPageController)navigation).PopRequested += (sender, e) => Leave(Chain().SkipWhile(page => page != e.Page));
+            }
             foreach (var page in roots.Concat(chain))
             {
                 EnablePlatform(page);
