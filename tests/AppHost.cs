@@ -51,7 +51,7 @@ namespace Tests
         {
             if (service != null && !service.HasExited)
                 return;
-            var configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Parent.Name;
+            var configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
             var dll = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "stubs", "WebService", "bin", configuration, "net10.0", "WebService.dll"));
             service = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --urls http://localhost:5080") { RedirectStandardOutput = true, UseShellExecute = false });
             service.OutputDataReceived += (s, e) => { };

@@ -141,6 +141,10 @@ namespace IndustryReferences
             Globals.isLoadingNews = false;
             Globals.isLoadingVideos = false;
 
+            // The pages waiting for the loads stop their spinners.
+            Globals.NewsLoaded?.Invoke(null, null);
+            Globals.VideosLoaded?.Invoke(null, null);
+
             // Can run after awaits, so the alert is posted to the main thread.
             Device.BeginInvokeOnMainThread(() =>
             {

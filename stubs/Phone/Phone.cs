@@ -326,8 +326,9 @@ namespace Phone
             if (page == null)
                 return;
             chain.Add(page);
+            // A renderer shows the page pushed last, even one pushed while its parent was pushed.
             if (page is NavigationPage navigation)
-                AddPage(chain, navigation.CurrentPage);
+                AddPage(chain, navigation.Navigation.NavigationStack.LastOrDefault());
             else if (page is CarouselPage carousel)
                 AddPage(chain, carousel.CurrentPage);
         }
