@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
 using IndustryReferences;
 using Plugin.Connectivity;
@@ -106,12 +105,11 @@ namespace Tests
             Assert.True(Run(() => MyDownloader.LoadNews("en", true)));
             Assert.True(Run(() => MyDownloader.LoadVideos(true)));
 
-            // The requests fail on a stopped service (unless another service still holds the port)...
+            // The requests fail on a stopped service...
             AppHost.StopService();
             try
             {
-                if (!ServiceAnswers())
-                    AssertLoadersFail();
+                AssertLoadersFail();
             }
             finally
             {
@@ -127,22 +125,6 @@ namespace Tests
             finally
             {
                 CrossConnectivity.Current.NetworkSwitchOn = true;
-            }
-        }
-
-        static bool ServiceAnswers()
-        {
-            using (var client = new HttpClient())
-            {
-                try
-                {
-                    client.GetStringAsync("http://localhost:5080/filter?language=en&key=").Wait();
-                    return true;
-                }
-                catch (Exception)
-                {
-                    return false;
-                }
             }
         }
 
