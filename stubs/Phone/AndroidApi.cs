@@ -53,12 +53,6 @@ namespace Android.Content
         }
     }
 
-    [Flags]
-    public enum ActivityFlags
-    {
-        NewTask = 0x10000000
-    }
-
     public class ActivityNotFoundException : Exception
     {
         public ActivityNotFoundException(string message) : base(message) { }
@@ -81,7 +75,6 @@ namespace Android.Content
         public string Action { get; set; }
         public Android.Net.Uri Data { get; set; }
         public string Type { get; set; }
-        public ActivityFlags Flags { get; set; }
 
         /// <summary>Null while the intent holds no extra, as on Android.</summary>
         public Android.OS.Bundle Extras => extras == null || extras.IsEmpty ? null : extras;
@@ -99,12 +92,6 @@ namespace Android.Content
         {
             Data = data;
             Type = type;
-            return this;
-        }
-
-        public Intent SetFlags(ActivityFlags flags)
-        {
-            Flags = flags;
             return this;
         }
 
@@ -131,9 +118,7 @@ namespace Android.Content.PM
     public enum LaunchMode
     {
         Multiple,
-        SingleTop,
-        SingleTask,
-        SingleInstance
+        SingleTop
     }
 }
 
