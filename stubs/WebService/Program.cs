@@ -17,7 +17,7 @@ if (string.IsNullOrEmpty(builder.Configuration["urls"]))
 }
 var app = builder.Build();
 
-var readOptions = new JsonSerializerOptions { PropertyNameCaseInsensitive = true, ReadCommentHandling = JsonCommentHandling.Skip };
+var readOptions = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };
 var data = JsonSerializer.Deserialize<Data>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")), readOptions)!;
 var writeOptions = new JsonSerializerOptions { WriteIndented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
