@@ -78,8 +78,11 @@ namespace Phone
 
         public override SynchronizationContext CreateCopy() => this;
 
-        /// <summary>Runs posted work until the loop is empty and no async operation runs, or waiting() holds.</summary>
-        public void RunUntilIdle(Func<bool> waiting, TimeSpan timeout)
+        /// <summary>
+        /// Runs posted work until the loop is empty and no async operation runs, or waiting() holds.
+        /// Whenever the loop is quiet, render() does the renderer's part (which may let work go on).
+        /// </summary>
+        public void RunUntilIdle(Func<bool> waiting, Func<bool> render, TimeSpan timeout)
         {
             var deadline = DateTime.UtcNow + timeout;
             while (true)
@@ -97,7 +100,7 @@ namespace Phone
                 {
                     Run(next);
                 }
-                else if (waiting() || DateTime.UtcNow > deadline)
+                else if (!render() && (waiting() || DateTime.UtcNow > deadline))
                 {
                     return;
                 }

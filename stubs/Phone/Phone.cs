@@ -365,12 +365,17 @@ namespace Phone
         {
             for (var round = 0; round < 20; round++)
             {
-                Loop.RunUntilIdle(() => alerts.Count > 0, TimeSpan.FromSeconds(40));
-                var changed = false;
-                Loop.Run(() => changed = RendererPass());
-                if (!changed)
+                Loop.RunUntilIdle(() => alerts.Count > 0, RendererPart, TimeSpan.FromSeconds(40));
+                if (!RendererPart())
                     return;
             }
+        }
+
+        bool RendererPart()
+        {
+            var changed = false;
+            Loop.Run(() => changed = RendererPass());
+            return changed;
         }
 
         bool RendererPass()
@@ -502,9 +507,9 @@ namespace Phone
             }
         }
 
+        /// <summary>An element on the screen that Execute has just rendered, by its x:Name.</summary>
         Element ByName(string name)
         {
-            Render();
             return names.FirstOrDefault(pair => pair.Value == name).Key as Element;
         }
 
