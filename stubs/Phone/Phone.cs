@@ -352,12 +352,14 @@ namespace Phone
             }
         }
 
-        static void EnablePlatform(Element element)
+        static bool EnablePlatform(Element element)
         {
-            if (element is VisualElement visual && !visual.IsPlatformEnabled)
-                visual.IsPlatformEnabled = true;
+            var changed = element is VisualElement visual && !visual.IsPlatformEnabled;
+            if (changed)
+                ((VisualElement)element).IsPlatformEnabled = true;
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())
-                EnablePlatform(child);
+                changed |= EnablePlatform(child);
+            return changed;
         }
 
         /// <summary>Lets the app run until it is idle, then does the renderer's part until nothing changes.</summary>
@@ -365,16 +367,22 @@ namespace Phone
         {
             for (var round = 0; round < 20; round++)
             {
-                Loop.RunUntilIdle(() => alerts.Count > 0, RendererPart, TimeSpan.FromSeconds(40));
-                if (!RendererPart())
+                Loop.RunUntilIdle(() => alerts.Count > 0, CreateRenderers, TimeSpan.FromSeconds(40));
+                var changed = false;
+                Loop.Run(() => changed = RendererPass());
+                if (!changed)
                     return;
             }
         }
 
-        bool RendererPart()
+        /// <summary>
+        /// While the app still works, the pages on screen get their renderers, so an alert asked for
+        /// there is shown; they appear once the app is idle.
+        /// </summary>
+        bool CreateRenderers()
         {
             var changed = false;
-            Loop.Run(() => changed = RendererPass());
+            Loop.Run(() => changed = Chain().Aggregate(false, (any, page) => EnablePlatform(page) | any));
             return changed;
         }
 
@@ -395,6 +403,13 @@ namespace Phone
             {
                 ((INavigationPageController)navigation).PopRequested += (sender, e) => Leave(Chain().SkipWhile(page => page != e.Page));
             }
+            // A page appears before it is laid out, so what it does on appearing is there when it is sized.
+            foreach (var page in chain.Where(p => !visible.Contains(p)).ToList())
+            {
+                page.SendAppearing();
+                changed = true;
+            }
+            visible = chain;
             foreach (var page in roots.Concat(chain))
             {
                 EnablePlatform(page);
@@ -409,12 +424,6 @@ namespace Phone
                     changed = true;
                 }
             }
-            foreach (var page in chain.Where(p => !visible.Contains(p)).ToList())
-            {
-                page.SendAppearing();
-                changed = true;
-            }
-            visible = chain;
             foreach (var webView in Views<WebView>(LeafPage()))
             {
                 if (webView.Source != null && (!loaded.TryGetValue(webView, out var source) || source != webView.Source))
