@@ -46,20 +46,16 @@ namespace Com.Adobe.Mobile
     {
         public static MobilePrivacyStatus PrivacyStatus { get; set; } = MobilePrivacyStatus.MobilePrivacyStatusUnknown;
 
-        public static bool IsCollectingLifecycleData { get; private set; }
-
         public static void SetContext(Android.Content.Context context)
         {
         }
 
         public static void CollectLifecycleData()
         {
-            IsCollectingLifecycleData = true;
         }
 
         public static void PauseCollectingLifecycleData()
         {
-            IsCollectingLifecycleData = false;
         }
     }
 

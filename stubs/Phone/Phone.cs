@@ -78,15 +78,21 @@ namespace Phone
             Loop.Run(() =>
             {
                 activity = (Activity)Activator.CreateInstance(activityType);
-                activity.Intent = new Intent("android.intent.action.MAIN");
-                foreach (var extra in extras.Where(e => e.Contains('=')))
-                {
-                    activity.Intent.PutExtra(extra.Substring(0, extra.IndexOf('=')), extra.Substring(extra.IndexOf('=') + 1));
-                }
+                activity.Intent = PutExtras(new Intent("android.intent.action.MAIN"), extras);
                 activity.OnCreate(null);
                 activity.OnResume();
             });
             return Screen();
+        }
+
+        /// <summary>Puts each name=value extra into the intent; anything else is left out.</summary>
+        static Intent PutExtras(Intent intent, IEnumerable<string> extras)
+        {
+            foreach (var extra in extras.Where(e => e.Contains('=')))
+            {
+                intent.PutExtra(extra.Substring(0, extra.IndexOf('=')), extra.Substring(extra.IndexOf('=') + 1));
+            }
+            return intent;
         }
 
         public void LoadApplication(Application application)
@@ -251,10 +257,7 @@ namespace Phone
                     CrossConnectivity.Current.NetworkSwitchOn = verb == "online";
                     return "[network " + (verb == "online" ? "on" : "off") + "]";
                 case "intent":
-                    var intent = new Intent();
-                    if (rest.Contains('='))
-                        intent.PutExtra(rest.Substring(0, rest.IndexOf('=')), rest.Substring(rest.IndexOf('=') + 1));
-                    activity.OnNewIntent(intent);
+                    activity.OnNewIntent(PutExtras(new Intent(), new[] { rest }));
                     activity.OnResume();
                     return null;
                 case "quit":
