@@ -33,6 +33,12 @@ namespace Tests
         public static Phone.Phone StartPhone(out string screen, params string[] extras)
         {
             FreshInstall();
+            return StartAgain(out screen, extras);
+        }
+
+        /// <summary>The app started again on the same install (its data folder kept), as after a quit.</summary>
+        public static Phone.Phone StartAgain(out string screen, params string[] extras)
+        {
             var phone = new Phone.Phone();
             screen = phone.Start(Phone.Phone.LauncherActivity(typeof(IndustryReferences.Droid.MainActivity).Assembly), extras);
             return phone;

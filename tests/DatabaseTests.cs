@@ -19,7 +19,7 @@ namespace Tests
         }
 
         /// <summary>A search built the way the app builds it for a search or a save.</summary>
-        static Search NewSearch(string text, InsertSearchType type, string[] codes, params string[] keys)
+        internal static Search NewSearch(string text, InsertSearchType type, string[] codes, params string[] keys)
         {
             return new Search(text, new ObservableCollection<LanguageItem>(codes.Select(code => new LanguageItem(code))),
                 new ObservableCollection<FilterItem>(keys.Select(key => new FilterItem(key, key))),

@@ -27,8 +27,7 @@ namespace Tests
 
         static Search NewSearch(string text, params string[] keys)
         {
-            return new Search(text, new ObservableCollection<LanguageItem> { new LanguageItem("en") },
-                new ObservableCollection<FilterItem>(keys.Select(key => new FilterItem(key, key))), true, false);
+            return DatabaseTests.NewSearch(text, InsertSearchType.Search, new[] { "en" }, keys);
         }
 
         [Fact]

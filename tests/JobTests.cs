@@ -17,14 +17,6 @@ namespace Tests
             return phone;
         }
 
-        /// <summary>The app started again on the same install (its data folder kept), as after a quit.</summary>
-        public static Phone.Phone StartAgain(out string screen, params string[] extras)
-        {
-            var phone = new Phone.Phone();
-            screen = phone.Start(Phone.Phone.LauncherActivity(typeof(IndustryReferences.Droid.MainActivity).Assembly), extras);
-            return phone;
-        }
-
         /// <summary>Runs an app action on the phone's main thread and returns the settled screen.</summary>
         public static string Act(Phone.Phone phone, DoAction action, string value = null)
         {
@@ -57,13 +49,13 @@ namespace Tests
             Assert.Contains("alert: Note: May the app send anonymous usage data", screen);
 
             phone.Send("quit");
-            phone = StartAgain(out screen);
+            phone = AppHost.StartAgain(out screen);
             Assert.Contains("alert: Note: May the app send anonymous usage data", screen);
             Assert.DoesNotContain("alert:", phone.Send("answer No"));
             Assert.True(Settings.TrackingDisabled);
 
             phone.Send("quit");
-            StartAgain(out screen);
+            AppHost.StartAgain(out screen);
             Assert.Contains("=== Start ===", screen);
             Assert.DoesNotContain("alert:", screen);
         }

@@ -116,7 +116,7 @@ namespace Tests
             phone.Send("pick newsAgePicker 0", "pick searchLengthPicker 1", "pick videoLengthPicker 2", "pick textSizePicker 2", "tap Hide read news", "tap Disable tracking");
             phone.Send("quit");
 
-            phone = JobTests.StartAgain(out screen);
+            phone = AppHost.StartAgain(out screen);
             Assert.DoesNotContain("alert:", screen);
             screen = phone.Send("menu", "tap Settings");
             Assert.Contains("[picker newsAgePicker: 30 days]", screen);
