@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using IndustryReferences;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Tests
@@ -28,6 +31,39 @@ namespace Tests
         public static string[] Rows(string screen)
         {
             return screen.Split('\n').Where(line => line.StartsWith("  - ") || line.StartsWith("  > ")).ToArray();
+        }
+
+        /// <summary>The page shown in the menu's detail (a carousel's current page).</summary>
+        static Page Shown()
+        {
+            var page = ((NavigationPage)App.Main.Detail).CurrentPage;
+            return page is CarouselPage carousel ? carousel.CurrentPage : page;
+        }
+
+        /// <summary>For each later change of the shown page's bound list: whether it came on the phone's main thread.</summary>
+        public static List<bool> WatchList(Phone.Phone phone, string property)
+        {
+            var onMainThread = new List<bool>();
+            phone.Loop.Run(() => Shown().PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == property)
+                    lock (onMainThread)
+                        onMainThread.Add(Thread.CurrentThread == phone.Loop.Thread);
+            });
+            return onMainThread;
+        }
+
+        /// <summary>The shown list's last row comes into view twice before the next page has arrived.</summary>
+        public static string LastRowAppearsTwice(Phone.Phone phone)
+        {
+            phone.Loop.Run(() =>
+            {
+                var list = Shown().FindByName<ListView>("listView");
+                var last = list.TemplatedItems.Last();
+                list.SendCellAppearing(last);
+                list.SendCellAppearing(last);
+            });
+            return phone.Send("");
         }
 
         static void InOrder(string screen, params string[] texts)
@@ -130,8 +166,11 @@ namespace Tests
             Assert.DoesNotContain("New | Dairy upgrades", screen);
             Assert.Contains("| News | 21", phone.Send("menu"));
 
+            var changes = WatchList(phone, "NewsList");
             screen = phone.Send("menu", "refresh");
             Assert.Equal(22, Rows(screen).Length);
+            Assert.NotEmpty(changes);
+            Assert.All(changes, Assert.True);
             Assert.Contains("alert: Mark all as read: Mark all news as read? [Yes] [No]", phone.Send("tap icon_checkbox_on"));
             Assert.Equal(21, phone.Send("answer No").Split('\n').Count(line => line.Contains("| New |")));
             screen = phone.Send("tap icon_checkbox_on", "answer Yes");
@@ -219,8 +258,12 @@ namespace Tests
             screen = phone.Send("tap Dairy upgrades");
             Assert.Contains("=== Dairy upgrades its cleaning pumps ===", screen);
             Assert.Contains("[Favorite: icon_favorite]", screen);
-            screen = phone.Send("back", "action Dairy Delete");
+            screen = phone.Send("back");
+            var changes = WatchList(phone, "FavoritesList");
+            screen = phone.Send("action Dairy Delete");
             Assert.DoesNotContain("Dairy upgrades", screen);
+            Assert.NotEmpty(changes);
+            Assert.All(changes, Assert.True);
             Assert.Contains("Brewery saves", screen);
             Assert.Contains("No favorites yet.", phone.Send("action Brewery Delete"));
         }
@@ -237,9 +280,15 @@ namespace Tests
             Assert.Equal(13, Rows(screen).Length);
             Assert.Contains("An energy audit in a paper mill", screen);
             Assert.DoesNotContain("(more below)", screen);
+            var changes = WatchList(phone, "VideoList");
             screen = phone.Send("refresh");
             Assert.Equal(10, Rows(screen).Length);
             Assert.DoesNotContain("(refreshing...)", screen);
+            Assert.NotEmpty(changes);
+            Assert.All(changes, Assert.True);
+            screen = LastRowAppearsTwice(phone);
+            Assert.Equal(13, Rows(screen).Length);
+            Assert.DoesNotContain("alert:", screen);
 
             screen = phone.Send("tap Inside a modern pump station");
             Assert.Contains("[opens another app] action=android.intent.action.VIEW data=https://www.youtube.com/watch?v=refvideo001", screen);
@@ -252,7 +301,7 @@ namespace Tests
         public void Job12_NotificationOpensTheArticleFromTheServiceOrTheStoreAndAlertsWhenUnknown()
         {
             AppHost.StartService();
-            var phone = AppHost.StartPhone(out var screen, "article_id=1003");
+            var phone = AppHost.StartPhone(out var screen, "article_id=1003", "from=notification");
             Assert.Contains("=== Dairy upgrades its cleaning pumps ===", screen);
             Assert.Contains("| Dairy upgrades its cleaning pumps |", phone.Send("answer No", "back"));
 

@@ -91,6 +91,7 @@ namespace Tests
             screen = phone.Send("back", "back");
             Assert.Contains("- Search: pump | English", screen);
             Assert.Contains("English (19)", phone.Send("tap Search: pump"));
+            Assert.Equal(19, Rows(JobTests.LastRowAppearsTwice(phone)).Length);
             Assert.Contains("- Search: pump | English", phone.Send("back", "tap Saved searches"));
 
             Assert.Empty(Rows(phone.Send("back", "action pump Delete")));

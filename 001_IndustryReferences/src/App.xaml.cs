@@ -42,8 +42,8 @@ namespace IndustryReferences
 
          if (action == DoAction.ShowNewSearch)
          {
-            // The search item is shared, so Parameter2 keeps any text or filter from an earlier
-            // search until it is overwritten.
+            // The search item is shared; SelectItem resets both of its parameters once the page
+            // has opened.
             var navigationItem = Main.MyNavigationPage.NavigationItems[2];
             navigationItem.Parameter1 = SearchAction.New;
             Main.SelectItem(navigationItem);

@@ -102,23 +102,26 @@ namespace IndustryReferences
         /// </summary>
         public async void ReloadListView(bool reload)
         {
+            ObservableCollection<Reference> list = null;
             await Task.Run(() => {
                 if (reload)
                 {
-                    FavoritesList = new ObservableCollection<Reference>(App.Database.GetAllFavoriteItems());
+                    list = new ObservableCollection<Reference>(App.Database.GetAllFavoriteItems());
                 }
                 else
                 {                    
                     if (FavoritesList == null)
                     {
-                        FavoritesList = new ObservableCollection<Reference>(App.Database.GetAllFavoriteItems());
+                        list = new ObservableCollection<Reference>(App.Database.GetAllFavoriteItems());
                     }
                     else
                     {                        
-                        FavoritesList = new ObservableCollection<Reference>(FavoritesList);
+                        list = new ObservableCollection<Reference>(FavoritesList);
                     }
                 }
             });
+            // The list view is bound to FavoritesList, so it is set back on the main thread.
+            FavoritesList = list;
             // This runs after the await, back on the caller's context, so the label update happens
             // after the list is replaced.
             if (FavoritesList.Count == 0)

@@ -187,7 +187,7 @@ namespace IndustryReferences
                 {
                     Detail.Navigation.PushAsync((Page)Activator.CreateInstance(item.TargetType, item.Parameter1, item.Parameter2));
                     item.Parameter1 = SearchAction.None;
-                    item.Parameter1 = null;
+                    item.Parameter2 = null;
                 }
                 else if (item.TargetType.Equals(typeof(NewsPage)))
                 {
@@ -218,7 +218,7 @@ namespace IndustryReferences
                         BarBackgroundColor = Globals.color_bar
                     };
                     item.Parameter1 = SearchAction.None;
-                    item.Parameter1 = null;
+                    item.Parameter2 = null;
                 }
                 else if (item.TargetType.Equals(typeof(NewsPage)))
                 {

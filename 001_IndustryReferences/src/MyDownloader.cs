@@ -123,7 +123,7 @@ namespace IndustryReferences
                     // The fulltext parameter is added only when the text is not blank.
                     if (!string.IsNullOrWhiteSpace(currentSearch.Fulltext))
                     {
-                        receivedString += string.Format(AppResources.fulltext, currentSearch.Fulltext);
+                        receivedString += string.Format(AppResources.fulltext, Uri.EscapeDataString(currentSearch.Fulltext));
                     }
                     if (ShowLogs) { }
 

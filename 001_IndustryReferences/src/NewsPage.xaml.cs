@@ -208,6 +208,8 @@ namespace IndustryReferences
 
         void Globals_NewsLoaded(object sender, EventArgs e)
         {
+            // The load is over, so the static event lets go of this page.
+            Globals.NewsLoaded -= Globals_NewsLoaded;
             ReloadListView(true);
         }
 
@@ -252,20 +254,23 @@ namespace IndustryReferences
 
         public async void ReloadListView(bool reload)
         {
+            ObservableCollection<Reference> list = null;
             await Task.Run(() =>
             {
                 if (reload)
                 {
-                    NewsList = new ObservableCollection<Reference>(App.Database.GetAllNewsItems());
+                    list = new ObservableCollection<Reference>(App.Database.GetAllNewsItems());
                 }
                 else
                 {
                     if (NewsList == null)
-                        NewsList = new ObservableCollection<Reference>(App.Database.GetAllNewsItems());
+                        list = new ObservableCollection<Reference>(App.Database.GetAllNewsItems());
                     else
-                        NewsList = new ObservableCollection<Reference>(NewsList);
+                        list = new ObservableCollection<Reference>(NewsList);
                 }
             });
+            // The list view is bound to NewsList, so it is set back on the main thread.
+            NewsList = list;
             SetupPage();
             SetReadButton();
             if (Globals.UpdateBadge != null)

@@ -127,8 +127,8 @@ namespace IndustryReferences
             // page again on the next scroll.
             var tmp = await MyDownloader.LoadSearch(SearchIndex + 1, CurrentSearch, CurrentLanguage);
 
-            // Cleared after the first response, whether it succeeded or failed, so an empty list
-            // from now on shows the placeholder instead of the spinner.
+            // Cleared after each response, whether it succeeded or failed, so an empty list from
+            // now on shows the placeholder instead of the spinner.
             IsLoading = false;
 
             activityIndicator.IsVisible = false;
@@ -226,11 +226,12 @@ namespace IndustryReferences
 
         void Handle_ItemAppearing(object sender, ItemVisibilityEventArgs e)
         {
-            // The next page is requested only when the last item currently in the list scrolls
-            // into view and TotalCount says more exist.
-            if (ResultsList.Count < CurrentLanguage.TotalCount &&
+            // The next page is requested only when no page is loading, the last item currently
+            // in the list scrolls into view and TotalCount says more exist.
+            if (!IsLoading && ResultsList.Count < CurrentLanguage.TotalCount &&
                 ((Reference)e.Item).Equals(ResultsList[ResultsList.Count - 1]))
             {
+                IsLoading = true;
                 LoadSearchAsync();
             }
         }

@@ -164,11 +164,14 @@ namespace IndustryReferences
 
 		void Globals_VideosLoaded(object sender, EventArgs e)
 		{
+			// The load is over, so the static event lets go of this page.
+			Globals.VideosLoaded -= Globals_VideosLoaded;
 			LoadVideos();
 		}
 
 		void Globals_NewsLoaded(object sender, EventArgs e)
 		{
+			Globals.NewsLoaded -= Globals_NewsLoaded;
 			LoadNews();
 		}
 

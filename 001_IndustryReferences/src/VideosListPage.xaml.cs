@@ -17,6 +17,8 @@ namespace IndustryReferences
         ObservableCollection<Video> _videoList;
         public ObservableCollection<Video> VideoList { get { return _videoList; } set { if (object.Equals(_videoList, value)) return; _videoList = value; OnPropertyChanged("VideoList"); } }
 
+        bool IsLoadingPage;
+
         public VideosListPage()
         {
             InitializeComponent();
@@ -76,19 +78,22 @@ namespace IndustryReferences
 
         void Handle_ItemAppearing(object sender, ItemVisibilityEventArgs e)
         {
-            // Loads the next page only when the last loaded item appears and fewer items are held
-            // than the stored total.
-            if (VideoList.Count < Settings.VideoTotalResults && e.Item.Equals(VideoList[VideoList.Count - 1])) LoadVideosAsync(false);
+            // Loads the next page only when no page is loading, the last loaded item appears and
+            // fewer items are held than the stored total.
+            if (!IsLoadingPage && VideoList.Count < Settings.VideoTotalResults && e.Item.Equals(VideoList[VideoList.Count - 1])) { IsLoadingPage = true; LoadVideosAsync(false); }
         }
 
         void Globals_VideosLoaded(object sender, EventArgs e)
         {
+            // The load is over, so the static event lets go of this page.
+            Globals.VideosLoaded -= Globals_VideosLoaded;
             ReloadListView(true);
         }
 
         async void LoadVideosAsync(bool first)
         {
             var result = await MyDownloader.LoadVideos(first);
+            IsLoadingPage = false;
             // The refresh spinner stops whether or not the load succeeded.
             listView.IsRefreshing = false;
 
@@ -102,16 +107,19 @@ namespace IndustryReferences
 
         async void ReloadListView(bool reload)
         {
+            ObservableCollection<Video> list = null;
             await Task.Run(() =>
             {
                 // The query runs off the main thread; true re-reads every stored video.
-                if (reload) VideoList = new ObservableCollection<Video>(App.Database.GetAllVideoItems());
+                if (reload) list = new ObservableCollection<Video>(App.Database.GetAllVideoItems());
                 else
                 {
-                    if (VideoList == null) VideoList = new ObservableCollection<Video>(App.Database.GetAllVideoItems());
-                    else VideoList = new ObservableCollection<Video>(VideoList);
+                    if (VideoList == null) list = new ObservableCollection<Video>(App.Database.GetAllVideoItems());
+                    else list = new ObservableCollection<Video>(VideoList);
                 }
             });
+            // The bound list is set back on the main thread.
+            VideoList = list;
             SetupPage();
         }
 

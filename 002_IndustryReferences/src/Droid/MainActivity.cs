@@ -72,9 +72,10 @@ namespace IndustryReferences.Droid
 		{
 			if (intent.Extras != null)
 			{
-				ArticleID = intent.Extras.GetString("article_id");
-				if (ArticleID != null)
+				var articleID = intent.Extras.GetString("article_id");
+				if (articleID != null)
 				{
+					ArticleID = articleID;
 					LoadArticle = true;
 					// Removing the extra keeps a resume with the same intent from reading the id a
 					// second time.
