@@ -17,7 +17,6 @@ namespace IndustryReferences
     {
         private readonly SQLiteConnection database;
         private static readonly object locker = new object();
-        private static bool ShowLogs = false;
 
         /// <summary>
         /// CreateTable only adds missing tables or columns, so running this on every start keeps
@@ -38,8 +37,6 @@ namespace IndustryReferences
 
         public List<Reference> GetNewsItems(int count)
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 // Take runs after the language, read and date filters and the newest-first order,
@@ -51,8 +48,6 @@ namespace IndustryReferences
 
         public List<Video> GetVideoItems(int count)
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 return database.Table<Video>().OrderBy(video => video.Position).Take(count).ToList();
@@ -65,8 +60,6 @@ namespace IndustryReferences
         /// </summary>
         public IEnumerable<Reference> GetAllNewsItems()
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 IEnumerable<News> list;
@@ -88,8 +81,6 @@ namespace IndustryReferences
         /// </summary>
         public int GetBadgeCount()
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 IEnumerable<News> list;
@@ -107,8 +98,6 @@ namespace IndustryReferences
         /// </summary>
         public Reference GetNewsItem(string id)
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 try
@@ -117,8 +106,6 @@ namespace IndustryReferences
                 }
                 catch (Exception)
                 {
-                    if (ShowLogs) { }
-
                     return null;
                 }
             }
@@ -130,8 +117,6 @@ namespace IndustryReferences
         /// </summary>
         public int InsertNewsItem(Reference item)
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 var oldItem = GetNewsItem(item.ArticleID);
@@ -149,8 +134,6 @@ namespace IndustryReferences
 
         public int UpdateNewsReadAll()
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 var list = database.Table<News>().Where(news => news.IsRead == false).ToList();
@@ -168,8 +151,6 @@ namespace IndustryReferences
         /// </summary>
         public void DeleteNewsItems(string language, List<News> loadedList)
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 var list = database.Table<News>().Where(news => news.Language.Equals(language)).ToList();
@@ -185,8 +166,6 @@ namespace IndustryReferences
 
         public int UpdateReferenceItem(Reference item)
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 return database.Update(item);
@@ -199,8 +178,6 @@ namespace IndustryReferences
 
         public IEnumerable<Search> GetSearchHistoryItems()
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 // Search rows can be history, saved or both; these flags decide which list shows a
@@ -219,8 +196,6 @@ namespace IndustryReferences
 
         public IEnumerable<Search> GetSearchSavedItems()
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 var list = database.Table<Search>().Where(search => search.IsSaved == true).ToList();
@@ -236,8 +211,6 @@ namespace IndustryReferences
 
         public IEnumerable<LanguageItem> GetLanguageItems(Search item)
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 // Deferred query; it runs when the caller enumerates the result.
@@ -247,8 +220,6 @@ namespace IndustryReferences
 
         public IEnumerable<FilterItem> GetFilterItems(Search item)
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 return database.Table<FilterItem>().Where(filter => filter.SearchId == item.ID);
@@ -262,8 +233,6 @@ namespace IndustryReferences
         /// </summary>
         public Search GetEqualSearchItem(Search item)
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 var searchItems = database.Table<Search>().Where(search => search.Fulltext.Equals(item.Fulltext)).ToList();
@@ -302,8 +271,6 @@ namespace IndustryReferences
         /// </summary>
         public ResultType InsertSearchItem(Search item, InsertSearchType insertType)
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 try
@@ -355,7 +322,6 @@ namespace IndustryReferences
                 }
                 catch (Exception)
                 {
-                    if (ShowLogs) { }
                     return ResultType.Error;
                 }
             }
@@ -363,8 +329,6 @@ namespace IndustryReferences
 
         public int InsertLanguageItems(Search item)
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 var list = new List<LanguageItem>();
@@ -379,8 +343,6 @@ namespace IndustryReferences
 
         public int InsertFilterItems(Search item)
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 var list = new List<FilterItem>();
@@ -395,8 +357,6 @@ namespace IndustryReferences
 
         public int UpdateSearchItem(Search item)
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 return database.Update(item);
@@ -408,8 +368,6 @@ namespace IndustryReferences
         /// </summary>
         public int DeleteSearchHistoryItem(Search item)
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 if (item.IsSaved)
@@ -428,8 +386,6 @@ namespace IndustryReferences
         /// </summary>
         public int DeleteSearchSavedItem(Search item)
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 if (item.IsHistory)
@@ -447,8 +403,6 @@ namespace IndustryReferences
 
         public IEnumerable<Reference> GetAllFavoriteItems()
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 // Date is not a column, so the rows are read first and sorted in memory; newest
@@ -459,8 +413,6 @@ namespace IndustryReferences
 
         public bool IsReferenceFavorite(Reference item)
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 try
@@ -475,7 +427,6 @@ namespace IndustryReferences
                 }
                 catch (Exception)
                 {
-                    if (ShowLogs) { }
                     return false;
                 }
             }
@@ -483,8 +434,6 @@ namespace IndustryReferences
 
         public int InsertFavoriteItem(Reference item)
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 // Inserts the item as passed; a second insert with the same key can throw, and the
@@ -495,8 +444,6 @@ namespace IndustryReferences
 
         public int DeleteFavoriteItem(Reference item)
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 // Deletes by primary key, so the Favorite key must be ArticleID for this to remove
@@ -511,8 +458,6 @@ namespace IndustryReferences
 
         public IEnumerable<Video> GetAllVideoItems()
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 return database.Table<Video>().OrderBy(video => video.Position);
@@ -521,8 +466,6 @@ namespace IndustryReferences
 
         public int InsertVideoItems(List<Video> list)
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 return database.InsertAll(list);
@@ -531,8 +474,6 @@ namespace IndustryReferences
 
         public int DeleteVideoItems()
         {
-            if (ShowLogs) { }
-
             lock (locker)
             {
                 return database.DeleteAll<Video>();

@@ -19,8 +19,6 @@ namespace IndustryReferences
     /// </summary>
     public static class MyDownloader
     {
-        private static bool ShowLogs = false;
-
         public static async Task<bool> LoadNews(string language, bool loadAll = true)
         {
             if (Globals.IsConnected)
@@ -39,7 +37,6 @@ namespace IndustryReferences
                     do
                     {
                         var receivedString = string.Format(AppResources.url_news, count, language, onlinefrom, pageIndex);
-                        if (ShowLogs) { }
                         HttpClient client = new HttpClient();
                         client.Timeout = TimeSpan.FromSeconds(15);
                         // A new client with a 15 second timeout is made for each request; a
@@ -89,12 +86,10 @@ namespace IndustryReferences
                         App.Database.DeleteNewsItems(language, list);
                     }
 
-                    if (ShowLogs) { }
                     return true;
                 }
                 catch (Exception)
                 {
-                    if (ShowLogs) { }    
                     return false;
                 }
             }
@@ -125,7 +120,6 @@ namespace IndustryReferences
                     {
                         receivedString += string.Format(AppResources.fulltext, Uri.EscapeDataString(currentSearch.Fulltext));
                     }
-                    if (ShowLogs) { }
 
                     HttpClient client = new HttpClient();
                     client.Timeout = TimeSpan.FromSeconds(15);
@@ -162,12 +156,10 @@ namespace IndustryReferences
                         }
                     }
 
-                    if (ShowLogs) { }
                     return list;
                 }
                 catch (Exception)
                 {
-                    if (ShowLogs) { }
                 }
             }
             return null;
@@ -180,7 +172,6 @@ namespace IndustryReferences
                 try
                 {
                     var receivedString = string.Format(AppResources.url_filter, AppResources.language, filterItem.Key);
-                    if (ShowLogs) { }
 
                     HttpClient client = new HttpClient();
                     client.Timeout = TimeSpan.FromSeconds(15);
@@ -220,12 +211,10 @@ namespace IndustryReferences
                         filterList.Add(currentFilter);
                     }
 
-                    if (ShowLogs) { }
                     return ResultType.Ok;
                 }
                 catch (Exception)
                 {
-                    if (ShowLogs) { }
                     return ResultType.Error;
                 }
             }
@@ -253,7 +242,6 @@ namespace IndustryReferences
                     // pageToken.
                     if (!first)
                         receivedString += "&pageToken=" + Globals.VideoNextPageToken;
-                    if (ShowLogs) { }
 
                     HttpClient client = new HttpClient();
                     client.Timeout = TimeSpan.FromSeconds(15);
@@ -302,12 +290,10 @@ namespace IndustryReferences
                         App.Database.DeleteVideoItems();
                     App.Database.InsertVideoItems(list);
 
-                    if (ShowLogs) { }
                     return true;
                 }
                 catch (Exception)
                 {
-                    if (ShowLogs) { }
                 }
             }
             return false;
