@@ -36,16 +36,16 @@ namespace IndustryReferences
 
                     do
                     {
-                        var receivedString = string.Format(AppResources.url_news, count, language, onlinefrom, pageIndex);
+                        var url = string.Format(AppResources.url_news, count, language, onlinefrom, pageIndex);
                         HttpClient client = new HttpClient();
                         client.Timeout = TimeSpan.FromSeconds(15);
                         // A new client with a 15 second timeout is made for each request; a
                         // timeout throws and the whole load returns false.
-                        var response = await client.GetStringAsync(receivedString);
+                        var response = await client.GetStringAsync(url);
                         using (TextReader stringReader = new StringReader(response))
                         {
-                            var xmlSerializer = XDocument.Load(stringReader);
-                            foreach (var pages in xmlSerializer.Descendants("Pages"))
+                            var document = XDocument.Load(stringReader);
+                            foreach (var pages in document.Descendants("Pages"))
                             {
                                 var news = new News();
                                 foreach (var node in pages.Descendants())
@@ -62,7 +62,7 @@ namespace IndustryReferences
                             }                            
                             // Reads the paging values from the response; if Searchinfo is missing,
                             // First throws and the load fails.
-                            foreach (var node in xmlSerializer.Descendants("Searchinfo").First().Descendants())
+                            foreach (var node in document.Descendants("Searchinfo").First().Descendants())
                             {
                                 if (node.Name.ToString().Equals("PageCount")){ pageCount = Convert.ToInt32(node.Value); }
                                 if (node.Name.ToString().Equals("PageIndex")) { pageIndex = Convert.ToInt32(node.Value); }
@@ -106,30 +106,30 @@ namespace IndustryReferences
             {
                 try
                 {
-                    var receivedString = string.Format(AppResources.url_search, Globals.SearchLengthArray[Settings.SearchLength], index, currentLanguage.Code);
+                    var url = string.Format(AppResources.url_search, Globals.SearchLengthArray[Settings.SearchLength], index, currentLanguage.Code);
                     // The filter parameters start at 4, after the three arguments already used in
                     // url_search; each filter uses its own number i, e.g. 4, 5, 6.
                     var i = 4;
                     foreach (var filter in currentSearch.FilterList)
                     {
-                        receivedString += string.Format(AppResources.keyfilter, i, i, filter.Key, i);
+                        url += string.Format(AppResources.keyfilter, i, i, filter.Key, i);
                         i++;
                     }
                     // The fulltext parameter is added only when the text is not blank.
                     if (!string.IsNullOrWhiteSpace(currentSearch.Fulltext))
                     {
-                        receivedString += string.Format(AppResources.fulltext, Uri.EscapeDataString(currentSearch.Fulltext));
+                        url += string.Format(AppResources.fulltext, Uri.EscapeDataString(currentSearch.Fulltext));
                     }
 
                     HttpClient client = new HttpClient();
                     client.Timeout = TimeSpan.FromSeconds(15);
-                    var received = await client.GetStringAsync(receivedString);
+                    var received = await client.GetStringAsync(url);
                     var list = new ObservableCollection<Reference>();
 
                     using (TextReader stringReader = new StringReader(received))
                     {
-                        var xmlSerializer = XDocument.Load(stringReader);
-                        foreach (var node in xmlSerializer.Descendants())
+                        var document = XDocument.Load(stringReader);
+                        foreach (var node in document.Descendants())
                         {
                             if (node.Name.ToString().Equals("Pages"))
                             {
@@ -171,11 +171,11 @@ namespace IndustryReferences
             {
                 try
                 {
-                    var receivedString = string.Format(AppResources.url_filter, AppResources.language, filterItem.Key);
+                    var url = string.Format(AppResources.url_filter, AppResources.language, filterItem.Key);
 
                     HttpClient client = new HttpClient();
                     client.Timeout = TimeSpan.FromSeconds(15);
-                    var response = await client.GetStringAsync(receivedString);
+                    var response = await client.GetStringAsync(url);
 
                     // The query value is a single object when there is one filter and an array
                     // when there are several, so both shapes are handled; with no query, NoFilter
@@ -200,12 +200,10 @@ namespace IndustryReferences
                     }
                     else if (item.Type == JTokenType.Object)
                     {
-                        var x = (JObject)item;
-
-                        var label = x.Value<string>("label");
-                        var key = x.Value<string>("key");
-                        var subkey = x.Value<bool>("subkey");
-                        var zaehler = x.Value<int>("zaehler");
+                        var label = item.Value<string>("label");
+                        var key = item.Value<string>("key");
+                        var subkey = item.Value<bool>("subkey");
+                        var zaehler = item.Value<int>("zaehler");
 
                         var currentFilter = new FilterItem(label, key, subkey, zaehler);
                         filterList.Add(currentFilter);
@@ -237,15 +235,15 @@ namespace IndustryReferences
                     else if (Device.RuntimePlatform == "Android")
                         key = AppResources.video_siemens_android_key;
 
-                    var receivedString = string.Format(AppResources.url_videos, Globals.VideoLengthArray[Settings.VideoLength], AppResources.video_siemens_uploads_id, key);
+                    var url = string.Format(AppResources.url_videos, Globals.VideoLengthArray[Settings.VideoLength], AppResources.video_siemens_uploads_id, key);
                     // If no next-page token has been received, the request is sent with an empty
                     // pageToken.
                     if (!first)
-                        receivedString += "&pageToken=" + Globals.VideoNextPageToken;
+                        url += "&pageToken=" + Globals.VideoNextPageToken;
 
                     HttpClient client = new HttpClient();
                     client.Timeout = TimeSpan.FromSeconds(15);
-                    var received = await client.GetStringAsync(receivedString);
+                    var received = await client.GetStringAsync(url);
                     JObject response = JObject.Parse(received);
                     var list = new List<Video>();
 

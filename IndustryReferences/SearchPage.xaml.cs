@@ -25,7 +25,7 @@ namespace IndustryReferences
         }
 
         #region -- Public properties --
-        public Search CurrenSearch { get; set; }
+        public Search CurrentSearch { get; set; }
         #endregion
 
         #region -- Public constructors --
@@ -59,10 +59,10 @@ namespace IndustryReferences
 
                     // A text search from a link uses the languages currently selected in the
                     // global list and no filters.
-                    Search currenSearch = new Search(searchValue, new ObservableCollection<LanguageItem>(Globals.InitialLanguageList.Where(language => language.IsSelected).ToList()), new ObservableCollection<FilterItem>(), true, false);
+                    Search currentSearch = new Search(searchValue, new ObservableCollection<LanguageItem>(Globals.InitialLanguageList.Where(language => language.IsSelected).ToList()), new ObservableCollection<FilterItem>(), true, false);
 
-                    App.Database.InsertSearchItem(currenSearch, InsertSearchType.Search);
-                    Navigation.PushAsync(new SearchResultsCarouselPage(App.Database.GetEqualSearchItem(currenSearch)));
+                    App.Database.InsertSearchItem(currentSearch, InsertSearchType.Search);
+                    Navigation.PushAsync(new SearchResultsCarouselPage(App.Database.GetEqualSearchItem(currentSearch)));
                 }
                 else
                     Device.BeginInvokeOnMainThread(() => { DisplayAlert(AppResources.note, AppResources.error_connection, AppResources.ok); });
@@ -122,10 +122,10 @@ namespace IndustryReferences
                         };
 
                     // A filter search from a link has empty text and exactly one filter.
-                    Search currenSearch = new Search(string.Empty, new ObservableCollection<LanguageItem>(Globals.InitialLanguageList.Where(language => language.IsSelected).ToList()), filterList, true, false);
+                    Search currentSearch = new Search(string.Empty, new ObservableCollection<LanguageItem>(Globals.InitialLanguageList.Where(language => language.IsSelected).ToList()), filterList, true, false);
 
-                    App.Database.InsertSearchItem(currenSearch, InsertSearchType.Search);
-                    Navigation.PushAsync(new SearchResultsCarouselPage(App.Database.GetEqualSearchItem(currenSearch)));
+                    App.Database.InsertSearchItem(currentSearch, InsertSearchType.Search);
+                    Navigation.PushAsync(new SearchResultsCarouselPage(App.Database.GetEqualSearchItem(currentSearch)));
                 }
                 catch (Exception)
                 {

@@ -125,7 +125,7 @@ namespace IndustryReferences
             // Pages are requested one-based. SearchIndex starts at 0, so the first call asks for
             // page 1. It only advances when a page arrives, so a failed load asks for the same
             // page again on the next scroll.
-            var tmp = await MyDownloader.LoadSearch(SearchIndex + 1, CurrentSearch, CurrentLanguage);
+            var results = await MyDownloader.LoadSearch(SearchIndex + 1, CurrentSearch, CurrentLanguage);
 
             // Cleared after each response, whether it succeeded or failed, so an empty list from
             // now on shows the placeholder instead of the spinner.
@@ -144,10 +144,10 @@ namespace IndustryReferences
                 HeaderTitle = $"{CurrentLanguage.LanguageString} ({CurrentLanguage.TotalCount})";
 			}
 
-            if (tmp != null)
+            if (results != null)
             {
                 SearchIndex++;
-                foreach (var item in tmp)
+                foreach (var item in results)
                 {
                     ResultsList.Add(item);
                 }

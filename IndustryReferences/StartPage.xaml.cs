@@ -90,8 +90,8 @@ namespace IndustryReferences
 		{
 			// The page has two news slots, so two items are requested. With none, it shows a
 			// spinner while loading and the placeholder otherwise.
-			var tmp = App.Database.GetNewsItems(2);
-			if (tmp.Count == 0)
+			var newsItems = App.Database.GetNewsItems(2);
+			if (newsItems.Count == 0)
 			{
 				if (Globals.isLoadingNews)
 				{
@@ -109,14 +109,14 @@ namespace IndustryReferences
 				ViewModel.NewsIndicator = false;
 				ViewModel.NewsPlaceholder = false;
 
-				if (tmp.Count >= 1)
+				if (newsItems.Count >= 1)
 				{
-					ViewModel.News1 = tmp[0];
+					ViewModel.News1 = newsItems[0];
 					ViewModel.HasNews1 = true;
 				}
-				if (tmp.Count >= 2)
+				if (newsItems.Count >= 2)
 				{
-					ViewModel.News2 = tmp[1];
+					ViewModel.News2 = newsItems[1];
 					ViewModel.HasNews2 = true;
 				}   
 			}
@@ -130,8 +130,8 @@ namespace IndustryReferences
 
 		void LoadVideos()
 		{
-			var tmp = App.Database.GetVideoItems(2);
-			if (tmp.Count == 0)
+			var videoItems = App.Database.GetVideoItems(2);
+			if (videoItems.Count == 0)
 			{
 				if (Globals.isLoadingVideos)
 				{
@@ -149,14 +149,14 @@ namespace IndustryReferences
 				ViewModel.VideosIndicator = false;
 				ViewModel.VideosPlaceholder = false;
 
-				if (tmp.Count >= 1)
+				if (videoItems.Count >= 1)
 				{
-					ViewModel.Video1 = tmp[0];
+					ViewModel.Video1 = videoItems[0];
 					ViewModel.HasVideo1 = true;
 				}
-				if (tmp.Count >= 2)
+				if (videoItems.Count >= 2)
 				{
-					ViewModel.Video2 = tmp[1];
+					ViewModel.Video2 = videoItems[1];
 					ViewModel.HasVideo2 = true;
 				}
 			}
