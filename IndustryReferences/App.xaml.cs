@@ -23,13 +23,13 @@ namespace IndustryReferences
       protected override void OnResume() { }
 
       /// <summary>
-      /// Menu positions are fixed here: 1 is home and also opens a reference, 2 search, 3
+      /// Menu positions are fixed here: 1 is news and also opens a reference, 2 search, 3
       /// favourites, 4 videos. Reordering NavigationItems changes what each action opens. Unlisted
       /// actions only pop the top modal.
       /// </summary>
       public void HandleAction(DoAction action, string parameterValue = null)
       {
-         // #1 close any modals
+         // close any modals
          if (Main.Detail.Navigation.ModalStack.Count > 0)
             Main.Detail.Navigation.PopModalAsync(false);
 
@@ -92,8 +92,6 @@ namespace IndustryReferences
 
          if (action == DoAction.OpenReference)
          {
-            // Parameter1 stays set afterwards, and the Home action does not clear it, so a later
-            // Home selection still carries this reference.
             var navigationItem = Main.MyNavigationPage.NavigationItems[1];
             navigationItem.Parameter1 = parameterValue;
             Main.SelectItem(navigationItem);

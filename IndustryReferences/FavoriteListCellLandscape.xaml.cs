@@ -17,7 +17,7 @@ namespace IndustryReferences
         void Handle_Delete_Clicked(object sender, EventArgs e)
         {
             Reference reference = (Reference)((MenuItem)sender).CommandParameter;
-            FavoritesPage page = (FavoritesPage)((BindableObject)Parent).BindingContext;
+            FavoritesPage page = (FavoritesPage)Parent.BindingContext;
             page.FavoritesList.Remove(reference);
             App.Database.DeleteFavoriteItem(reference);
             page.ReloadListView(false);

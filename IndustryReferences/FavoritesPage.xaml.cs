@@ -43,7 +43,7 @@ namespace IndustryReferences
             base.OnAppearing();
             DependencyService.Get<ITracker>().TrackPage(AppResources.track_favorites);
             // On Android the menu selection is synced to this page each time it appears.
-            if(Device.RuntimePlatform == "Android")
+            if(Device.RuntimePlatform == Device.Android)
             {
                 MainPage.SetItem(Globals.IndexFromType(this.GetType()), null);
             }

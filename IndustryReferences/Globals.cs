@@ -159,11 +159,11 @@ namespace IndustryReferences
 		public static bool IsPortraitView(Page p)
 		{
             // Tablets always get the landscape layout, whatever their real orientation.
-            if (Xamarin.Forms.Device.Idiom == TargetIdiom.Tablet)
+            if (Device.Idiom == TargetIdiom.Tablet)
             {
                 CurrentIsPortrait = false;
             }
-            else if (Xamarin.Forms.Device.Idiom == TargetIdiom.Phone)
+            else if (Device.Idiom == TargetIdiom.Phone)
             {
                 CurrentIsPortrait = p.Height > p.Width;
             }

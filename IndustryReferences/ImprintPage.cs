@@ -21,11 +21,11 @@ namespace IndustryReferences
 			
 			// Version text is set only for iOS and Android; on any other platform the label keeps
 			// its XAML value.
-			if (Device.RuntimePlatform == "iOS")
+			if (Device.RuntimePlatform == Device.iOS)
             {
                 this.versionLabel.Text = AppResources.version + " " + AppResources.version_number_ios;
             }
-			else if (Device.RuntimePlatform == "Android")
+			else if (Device.RuntimePlatform == Device.Android)
             {
                 this.versionLabel.Text = AppResources.version + " " + AppResources.version_number_android;
             }
@@ -37,10 +37,10 @@ namespace IndustryReferences
 			base.OnAppearing();
 			// Runs on every appearance, not only the first, since the page can be shown again from
 			// the navigation stack.
-			if (Device.RuntimePlatform == "Android")
+			if (Device.RuntimePlatform == Device.Android)
 			{
-				// On Android, clears this page's slot in the main page's item table so the entry
-				// is rebuilt next time; the index comes from this page's type.
+				// On Android, selects this page's menu entry; the index comes from this page's
+				// type.
 				MainPage.SetItem(Globals.IndexFromType(this.GetType()), null);
 			}
 

@@ -41,11 +41,11 @@ namespace IndustryReferences
                 case ImprintType.OpenSource:
                     Title = AppResources.open_source;
 
-                    if (Device.RuntimePlatform == "iOS")
+                    if (Device.RuntimePlatform == Device.iOS)
                     {
                         filename = AppResources.open_source_file_ios;
                     }
-                    else if (Device.RuntimePlatform == "Android")
+                    else if (Device.RuntimePlatform == Device.Android)
                     {
                         filename = AppResources.open_source_file_android;
                     }
@@ -78,7 +78,7 @@ namespace IndustryReferences
 
             // On Android the detail stack keeps earlier pages, so the page re-marks its own menu
             // entry when it reappears; the index travels as the sender.
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 MainPage.SetItem(Globals.IndexFromType(GetType()), null);
             }

@@ -28,7 +28,7 @@ namespace IndustryReferences
             strText1.AppendLine ();
             strText1.Append ("• " + AppResources.text1_2);
             // The third hint in the first section appears only on iOS.
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 strText1.AppendLine ();
                 strText1.Append ("• " + AppResources.text1_3);

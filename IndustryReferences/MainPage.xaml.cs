@@ -1,5 +1,6 @@
 using System;
 using Xamarin.Forms;
+using IndustryReferences.Resources;
 
 namespace IndustryReferences
 {
@@ -24,7 +25,7 @@ namespace IndustryReferences
             MyNavigationPage.ListView.ItemTapped += ListView_ItemTapped;
             Master = MyNavigationPage;
 
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 // Android keeps one NavigationPage and pushes onto it; other platforms replace
                 // Detail on every selection.
@@ -57,7 +58,7 @@ namespace IndustryReferences
 
         private async void ShowTrackingNote()
         {
-            bool value = await DisplayAlert(IndustryReferences.Resources.AppResources.note, IndustryReferences.Resources.AppResources.tracking_note, IndustryReferences.Resources.AppResources.yes, IndustryReferences.Resources.AppResources.no);
+            bool value = await DisplayAlert(AppResources.note, AppResources.tracking_note, AppResources.yes, AppResources.no);
             // Yes means tracking on; the setting and the tracker opt-out both get the negated
             // answer.
             Settings.TrackingDisabled = !value;
@@ -87,7 +88,7 @@ namespace IndustryReferences
                 Globals.isLoadingNews = true;
                 Globals.isLoadingVideos = true;
 
-                bool success = await MyDownloader.LoadNews(IndustryReferences.Resources.AppResources.language, true);
+                bool success = await MyDownloader.LoadNews(AppResources.language, true);
 
                 if (!success)
                 {
@@ -99,7 +100,7 @@ namespace IndustryReferences
                 // loaded.
                 if (Globals.IsSmallLanguage)
                 {
-                    success = await MyDownloader.LoadNews(IndustryReferences.Resources.AppResources.language_en, true);
+                    success = await MyDownloader.LoadNews(AppResources.language_en, true);
 
                     if (!success)
                     {
@@ -148,7 +149,7 @@ namespace IndustryReferences
             // Can run after awaits, so the alert is posted to the main thread.
             Device.BeginInvokeOnMainThread(() =>
             {
-                DisplayAlert(IndustryReferences.Resources.AppResources.note, IndustryReferences.Resources.AppResources.error_connection, IndustryReferences.Resources.AppResources.ok);
+                DisplayAlert(AppResources.note, AppResources.error_connection, AppResources.ok);
             });
         }
 
@@ -175,7 +176,7 @@ namespace IndustryReferences
             LastItem = item;
             MyNavigationPage.ListView.SelectedItem = null;
 
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 // StartPage takes this MainPage as its argument, SearchPage takes two item
                 // parameters, NewsPage one, other pages none.
@@ -267,7 +268,7 @@ namespace IndustryReferences
             // hides it with null rather than "0".
             int badge = App.Database.GetBadgeCount();
 
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 DependencyService.Get<INotification>().UpdateBadge(badge);
             }

@@ -230,9 +230,9 @@ namespace IndustryReferences
                 try
                 {
                     string key = null;
-                    if (Device.RuntimePlatform == "iOS")
+                    if (Device.RuntimePlatform == Device.iOS)
                         key = AppResources.video_siemens_ios_key;
-                    else if (Device.RuntimePlatform == "Android")
+                    else if (Device.RuntimePlatform == Device.Android)
                         key = AppResources.video_siemens_android_key;
 
                     var url = string.Format(AppResources.url_videos, Globals.VideoLengthArray[Settings.VideoLength], AppResources.video_siemens_uploads_id, key);

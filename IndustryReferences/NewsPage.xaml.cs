@@ -312,7 +312,7 @@ namespace IndustryReferences
             ToolbarItems.Clear();
             foreach (var item in NewsList)
             {
-                if (!((News)item).IsRead)
+                if (!item.IsRead)
                 {
                     ToolbarItems.Add(new ToolbarItem(null, "icon_checkbox_on", new Action(async () =>
                     {

@@ -54,7 +54,7 @@ namespace IndustryReferences
                 // of that day still counts as in time.
                 DateTime today = DateTime.Now.Subtract(TimeSpan.FromDays(Globals.NewsAgeArray[Settings.NewsAge]));
                 today = today.Subtract(today.TimeOfDay);
-                return (Date >= today) ? true : false;
+                return Date >= today;
             }
         }
 
@@ -63,7 +63,7 @@ namespace IndustryReferences
         {
             get
             {
-                return (!IsRead) ? true : false;
+                return !IsRead;
             }
         }
     }

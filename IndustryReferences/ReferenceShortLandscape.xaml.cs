@@ -20,11 +20,11 @@ namespace IndustryReferences
         /// </summary>
         void Handle_Image_Tapped(object sender, System.EventArgs e)
         {
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 Navigation.PushModalAsync(new ImagePageiOS(new Uri(CurrentItem.Thumbnail)));
             }
-            else if (Device.RuntimePlatform == "Android")
+            else if (Device.RuntimePlatform == Device.Android)
             {
                 Navigation.PushModalAsync(new ImagePageAndroid(new Uri(CurrentItem.Thumbnail)));
             }

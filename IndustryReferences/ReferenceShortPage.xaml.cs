@@ -33,7 +33,7 @@ namespace IndustryReferences
             base.OnAppearing();
 
             // This runs on every appearance, so returning to this page marks its source tab again.
-            // Main maps to 0, News to 1, Search to 2 and Favorites to 3; any other source marks
+            // Start maps to 0, News to 1, Search to 2 and Favorites to 3; any other source marks
             // nothing.
             if (Device.RuntimePlatform == Device.Android)
             {

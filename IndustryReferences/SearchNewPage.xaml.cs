@@ -91,7 +91,7 @@ namespace IndustryReferences
 
             DependencyService.Get<ITracker>().TrackPage(AppResources.track_new_search);
 
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
                 MainPage.SetItem(Globals.IndexFromType(GetType()), null);
         }
 
@@ -144,7 +144,7 @@ namespace IndustryReferences
             // A new instance forces the binding to refresh after the filter page has edited the
             // old one. An empty list hides the view entirely.
             FilterList = new ObservableCollection<FilterItem>(FilterList);
-            filterListView.IsVisible = FilterList.Count == 0 ? false : true;
+            filterListView.IsVisible = FilterList.Count != 0;
             filterListView.HeightRequest = 41 * FilterList.Count;
         }
 

@@ -154,7 +154,7 @@ namespace IndustryReferences
 
             DependencyService.Get<ITracker>().TrackPage(AppResources.track_search);
 
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
                 MainPage.SetItem(Globals.IndexFromType(GetType()), null);
         }
 

@@ -37,7 +37,7 @@ namespace IndustryReferences
 
             DependencyService.Get<ITracker>().TrackPage(AppResources.track_search_results);
 
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
                 MainPage.SetItem(Globals.IndexFromType(GetType()), null);
         }
 

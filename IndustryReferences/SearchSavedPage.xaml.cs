@@ -45,7 +45,7 @@ namespace IndustryReferences
             ReloadListView();
             DependencyService.Get<ITracker>().TrackPage(AppResources.track_saved_search);
 
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 MainPage.SetItem(Globals.IndexFromType(GetType()), null);
             }

@@ -110,7 +110,7 @@ namespace IndustryReferences
             get
             {
                 // Index into the CSS name arrays and TextSizeArray; 1 is the default size.
-                return AppSettings.GetValueOrDefault(nameof(ReferenceTextSize), 1);
+                return AppSettings.GetValueOrDefault(nameof(ReferenceTextSize), (int)Zoom.Default);
             }
             set
             {

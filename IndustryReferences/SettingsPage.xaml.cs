@@ -5,6 +5,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
+using IndustryReferences.Resources;
 
 namespace IndustryReferences
 {
@@ -55,7 +56,7 @@ namespace IndustryReferences
             SetNewsReadImage();
             SetTrackingImage();
 
-            DependencyService.Get<ITracker>().TrackPage(IndustryReferences.Resources.AppResources.track_settings);
+            DependencyService.Get<ITracker>().TrackPage(AppResources.track_settings);
         }
 
         protected override void OnAppearing()
@@ -169,7 +170,7 @@ namespace IndustryReferences
             }
         }
 
-        void Handle_Unfocused(object sender, Xamarin.Forms.FocusEventArgs e)
+        void Handle_Unfocused(object sender, FocusEventArgs e)
         {
             newsAgePicker.IsVisible = true;
             searchLengthPicker.IsVisible = true;
@@ -183,7 +184,7 @@ namespace IndustryReferences
         /// While a field has focus, all pickers are hidden and the tap layouts disabled.
         /// Handle_Unfocused undoes exactly this set, so change both together.
         /// </summary>
-        void Handle_Focused(object sender, Xamarin.Forms.FocusEventArgs e)
+        void Handle_Focused(object sender, FocusEventArgs e)
         {
             newsAgePicker.IsVisible = false;
             searchLengthPicker.IsVisible = false;

@@ -38,7 +38,7 @@ namespace IndustryReferences
             base.OnAppearing();
             DependencyService.Get<ITracker>().TrackPage(AppResources.track_start);
 			AddEvents();
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 MainPage.SetItem(Globals.IndexFromType(GetType()), null);
             }
@@ -249,11 +249,11 @@ namespace IndustryReferences
 			{
 				// Online videos open in an in-app page on iOS and through IOpenVideo on Android.
 				// Other platforms do nothing.
-				if (Device.RuntimePlatform == "iOS")
+				if (Device.RuntimePlatform == Device.iOS)
 				{
 					Navigation.PushAsync(new VideoPageiOS(video));
 				}
-				else if (Device.RuntimePlatform == "Android")
+				else if (Device.RuntimePlatform == Device.Android)
 				{
 					DependencyService.Get<IOpenVideo>().Open(video);
 				}
