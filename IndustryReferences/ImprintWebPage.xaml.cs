@@ -60,16 +60,16 @@ namespace IndustryReferences
             var assembly = typeof(App).GetTypeInfo().Assembly;
             var stream = assembly.GetManifestResourceStream(resourceName);
 
-            var resources = "";
+            var html = "";
 
             using (var reader = new StreamReader(stream))
             {
-                resources = reader.ReadToEnd();
+                html = reader.ReadToEnd();
             }
 
-            var webView = new HtmlWebViewSource();
-            webView.Html = resources;
-            this.webView.Source = webView;
+            var htmlSource = new HtmlWebViewSource();
+            htmlSource.Html = html;
+            webView.Source = htmlSource;
         }
 
         protected override void OnAppearing()

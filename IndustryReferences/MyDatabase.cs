@@ -41,8 +41,7 @@ namespace IndustryReferences
             {
                 // Take runs after the language, read and date filters and the newest-first order,
                 // so count means the newest visible items.
-                var list = GetAllNewsItems().Take(count).ToList();
-                return list;
+                return GetAllNewsItems().Take(count).ToList();
             }
         }
 

@@ -116,16 +116,16 @@ namespace IndustryReferences
 
         private void setHtml()
         {
-            HtmlWebViewSource browser = new HtmlWebViewSource();
-            browser.Html = HtmlString;
+            HtmlWebViewSource htmlSource = new HtmlWebViewSource();
+            htmlSource.Html = HtmlString;
 
             //Needed to display pictures in Imagery-Articles
             if (Device.RuntimePlatform == Device.Android)
             {
-                browser.BaseUrl = Globals.BaseUrl;
+                htmlSource.BaseUrl = Globals.BaseUrl;
             }
 
-            webView.Source = browser;
+            webView.Source = htmlSource;
         }
 
 
